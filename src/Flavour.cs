@@ -1,0 +1,5 @@
+public enum Flavour {
+	Vanilla,
+	Chocolate,
+	Strawberry
+}

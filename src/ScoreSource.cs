@@ -1,0 +1,4 @@
+public enum ScoreSource {
+	Catch,
+	Ice
+}
