@@ -291,7 +291,7 @@ namespace UnityEngine
 		public static Vector3 mouse;
 		public static bool mouseHeld;
 
-		internal static IEnumerable<T> Live<T>() => objects.Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<T>()).ToList();
+		internal static List<T> Live<T>() => objects.Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<T>()).ToList();
 
 		static void Send(MonoBehaviour b, string message, params object[] args) =>
 			b.GetType().GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.Invoke(b, args);
@@ -317,7 +317,7 @@ namespace UnityEngine
 			Input.down = mouseHeld && !Input.held;
 			Input.up = !mouseHeld && Input.held;
 			Input.held = mouseHeld;
-			List<MonoBehaviour> behaviours = Live<MonoBehaviour>().ToList();
+			List<MonoBehaviour> behaviours = Live<MonoBehaviour>();
 			foreach (MonoBehaviour b in behaviours.Where(b => !b.awoken))
 				Awake(b);
 			foreach (MonoBehaviour b in behaviours.Where(b => !b.started && Runs(b))) {
