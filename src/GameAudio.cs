@@ -66,7 +66,7 @@ public class GameAudio : MonoBehaviour
     // le début dans la boucle du second).
     float m_fDelayIn = 0.3f;
     // Temps de fade in (début de la transition + m_fDelay)
-    float m_fFadeTimeIn;
+    float m_fFadeTimeIn = 0.3f;
     // Temps de fade out
     float m_fFadeTimeOut = 0.3f;
     // Index de la musique jouée
@@ -218,16 +218,13 @@ public class GameAudio : MonoBehaviour
         {
             if (m_pCurrentMusicAudioSource.volume < m_fCurrentMusicVolume)
             {
-                if(m_fFadeTimeOut > 0.0f)
+                if(m_fFadeTimeIn > 0.0f)
                 {
-                    // Divides by m_fFadeTimeIn although the guard tests m_fFadeTimeOut;
-                    // m_fFadeTimeIn is never assigned in the shown code, so it keeps the float
-                    // default of zero.
                     m_pCurrentMusicAudioSource.volume += (Time.deltaTime * m_fCurrentMusicVolume) / m_fFadeTimeIn;
                 }
                 else
                 {
-                    m_pPreviousMusicAudioSource.volume = m_fCurrentMusicVolume;
+                    m_pCurrentMusicAudioSource.volume = m_fCurrentMusicVolume;
                 }
 
                 // Clamps the step so the volume stops exactly at the requested level instead of

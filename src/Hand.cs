@@ -63,7 +63,8 @@ public class Hand : MonoBehaviour {
 				kids[0].Catch();
 				kids.RemoveAt(0);
                 sprite.enabled = kids.Count > 0;
-				StopAnim();
+				if (kids.Count == 0)
+					StopAnim();
 			}
 		}
 	}

@@ -200,6 +200,8 @@ public class GameTests
 		Assert.False(a.isPlaying || b.isPlaying);
 		Host.Wait(0.35f);
 		Assert.True(b.isPlaying);
+		Assert.InRange(b.volume, 0.1f, 0.7f);
+		Host.Wait(0.3f);
 		Assert.Equal(1, b.volume);
 		Assert.Equal("Audio/Track02", b.clip.name);
 
