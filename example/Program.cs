@@ -42,7 +42,7 @@ static class Program
 	static void Print()
 	{
 		Game game = Game.instance;
-		Console.WriteLine($"score {game.GetScore()}, monster score {game.monsterScore}, losses {game.looses}, tutorial {game.tutorial}");
+		Console.WriteLine($"score {game.GetScore()}, monster score {game.monsterScore}, losses {game.losses}, tutorial {game.tutorial}");
 		Cone cone = game.desk.activeCone;
 		Console.WriteLine(cone == null ? "desk cone: none" : $"desk cone: capacity {cone.capacity}, scoops: "
 			+ string.Join(" ", cone.transform.Cast<Transform>().Select(t => t.GetComponent<Ball>().flavour)));

@@ -13,7 +13,7 @@ public class Game : MonoBehaviour {
 
 	public bool tutorial = true;
 	public int monsterScore;
-	public int looses;
+	public int losses;
 
 	int score;
 	float spawnTimer;
@@ -50,7 +50,7 @@ public class Game : MonoBehaviour {
 		monsterScore++;
 	}
 
-	public void AddLoose(int count) {
-		looses += count;
+	public void AddLoss(int count) {
+		losses += count;
 	}
 }

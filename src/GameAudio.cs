@@ -142,10 +142,10 @@ public class GameAudio : MonoBehaviour
         for(int i = 0; i < 32; i++)
         {
             GameObject pSfx = new GameObject("Sfx_" + i);
-            AudioSource pSourc = pSfx.AddComponent<AudioSource>();
+            AudioSource pSource = pSfx.AddComponent<AudioSource>();
             pSfx.transform.parent = gameObject.transform;
 
-            m_listSfx.Add(pSourc);
+            m_listSfx.Add(pSource);
         }
 
 
@@ -156,10 +156,10 @@ public class GameAudio : MonoBehaviour
         for (int i = 0; i < 16; i++)
         {
             GameObject pSfx = new GameObject("SfxLoop_" + i);
-            AudioSource pSourc = pSfx.AddComponent<AudioSource>();
+            AudioSource pSource = pSfx.AddComponent<AudioSource>();
             pSfx.transform.parent = gameObject.transform;
 
-            m_listSfxLoop.Add(pSourc);
+            m_listSfxLoop.Add(pSource);
         }
     }
 

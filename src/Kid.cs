@@ -33,7 +33,7 @@ public class Kid : MonoBehaviour {
 	Cone cone;
 	WaitingLine m_pLine;
 	int m_slot;
-	Tweener m_movementCallback = null;
+	Tweener m_movementTween = null;
 	public List<Sprite> Skins = new List<Sprite>();
 	int m_gender;
 	int m_head;
@@ -107,7 +107,7 @@ public class Kid : MonoBehaviour {
 	void Update () {
 		switch (m_state) {
 		case State.InLine :
-			if (m_movementCallback == null) {
+			if (m_movementTween == null) {
 				GoToNextAvailableSlot();
 			}
                 // The bubble only times out in the tutorial's absence, so during the tutorial it
@@ -149,8 +149,8 @@ public class Kid : MonoBehaviour {
 			Destroy(_cone.gameObject);
 			return ;
 		}
-		bool ice = _cone.IsValid(coneDesc);
-		if (ice) {
+		bool hasIceCream = _cone.IsValid(coneDesc);
+		if (hasIceCream) {
 			_cone.transform.localPosition = Vector3.zero;
 			_cone.transform.SetParent(IceCreamPos.transform, false);
 		}
@@ -158,13 +158,13 @@ public class Kid : MonoBehaviour {
 			Destroy(_cone.gameObject);
 		}
 		// An invalid cone still makes the kid leave, counted as a loss.
-		LeaveLine(ice);
+		LeaveLine(hasIceCream);
 	}
 
 	public void Catch() {
 		// This assumes the kid has a movement tween; it is null while the kid is waiting for a
 		// free slot.
-		m_movementCallback.Kill();
+		m_movementTween.Kill();
 		bubbleHappy.SetActive(false);
 		transform.DOMove(Game.instance.truck.transform.position, 0.5f).OnComplete(() => {
 			Destroy(gameObject);
@@ -190,7 +190,7 @@ public class Kid : MonoBehaviour {
 				Transform tSlot = m_pLine.GetSlotPosition(i);
 				pathEnd[i-m_slot-1] = tSlot.position;
 			}
-			m_movementCallback = transform.DOPath(pathEnd, Speed * (slot - m_slot)).OnWaypointChange (
+			m_movementTween = transform.DOPath(pathEnd, Speed * (slot - m_slot)).OnWaypointChange (
 				(int index) => {
 					if (m_askMode == AskMode.LastPoint && m_slot == m_pLine.GetLastSlotIndex() && index == (m_pLine.GetLastSlotIndex() - 1))
 						bubble.SetActive(true);
@@ -220,7 +220,7 @@ public class Kid : MonoBehaviour {
 		}
 		else {
 			// No free slot: the null value makes Update retry on every frame.
-			m_movementCallback = null;
+			m_movementTween = null;
 		}
 	}
 
@@ -237,8 +237,8 @@ public class Kid : MonoBehaviour {
 		List<Vector3> result = new List<Vector3> ();
 		// This requires a scene object with this exact name; its children named WayPoint give the
 		// path in hierarchy order.
-		GameObject triTransform = GameObject.Find (name);
-		Transform parent = triTransform.GetComponent<Transform> ();
+		GameObject pathObject = GameObject.Find (name);
+		Transform parent = pathObject.GetComponent<Transform> ();
 		foreach (Transform child in parent) {
 			if (child.name == "WayPoint")
 				result.Add (child.position);
@@ -272,9 +272,9 @@ public class Kid : MonoBehaviour {
 				bubbleUnhappy.SetActive(false);
 			});
 
-			Game.instance.AddLoose(1);
+			Game.instance.AddLoss(1);
 		}
-		m_movementCallback = transform.DOPath(path.ToArray(), ExitDuration).OnComplete(() => {
+		m_movementTween = transform.DOPath(path.ToArray(), ExitDuration).OnComplete(() => {
 			Destroy (gameObject);
 		}).SetEase (Ease.Linear);
 	}

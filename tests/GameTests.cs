@@ -140,7 +140,7 @@ public class GameTests
 		Drag(desk.conePlace, next);
 		Assert.True(cone == null);
 		Assert.True(next.bubbleUnhappy.activeSelf);
-		Assert.Equal(1, game.looses);
+		Assert.Equal(1, game.losses);
 		Assert.Equal(score, game.GetScore());
 	}
 
@@ -153,11 +153,11 @@ public class GameTests
 		float timeout = new[] { 0, kid.TimeoutWaitingIceCream, kid.TimeoutWaitingIceCream2, kid.TimeoutWaitingIceCream3 }[kid.coneDesc.flavours.Count] + 2;
 		Host.Wait(timeout - 0.3f);
 		Assert.Same(kid, CounterKid());
-		Assert.Equal(0, game.looses);
+		Assert.Equal(0, game.losses);
 		Kid next = game.waitingLine.GetKid(3);
 		Host.Wait(0.4f);
 		Assert.True(kid.bubbleUnhappy.activeSelf);
-		Assert.Equal(1, game.looses);
+		Assert.Equal(1, game.losses);
 		Host.Wait(1.1f);
 		Assert.Same(next, CounterKid());
 		Assert.Equal(new Vector3(0, 0), next.transform.position);
