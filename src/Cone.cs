@@ -17,7 +17,7 @@ public class Cone : MonoBehaviour {
 	}
 
 	public void AddBall(Flavour flavour) {
-		Ball ball = Instantiate(ballTemplate) as Ball;
+		Ball ball = Instantiate(ballTemplate);
 		ball.flavour = flavour;
 		AddBall(ball);
 	}

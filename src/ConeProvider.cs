@@ -28,7 +28,7 @@ public class ConeProvider : MonoBehaviour {
 		Vector3 pos = Camera.main.ScreenToWorldPoint(Input.mousePosition);
 		if (!Input.GetMouseButtonDown(0) || desk.activeCone != null || !col.OverlapPoint(new Vector2(pos.x, pos.y)))
 			return;
-		Cone cone = Instantiate(template) as Cone;
+		Cone cone = Instantiate(template);
 		cone.transform.SetParent(desk.transform);
 		cone.transform.position = desk.conePlace.position;
 		desk.activeCone = cone;

@@ -57,7 +57,7 @@ public class Kid : MonoBehaviour {
 
 		coneDesc = new ConeDescription();
 		coneDesc.Generate();
-		cone = Instantiate(coneDesc.coneTemplate) as Cone;
+		cone = Instantiate(coneDesc.coneTemplate);
 		foreach(KeyValuePair<Flavour, int> kv in coneDesc.flavours) {
 			for (int i=0; i< kv.Value; ++i)
 				cone.AddBall(kv.Key);

@@ -45,7 +45,7 @@ public class Pot : MonoBehaviour {
 		// Returning false cancels the drag when no cone is on the desk, so no ball is created.
 		drag.OnDragBegin += delegate {
 			if (desk.activeCone != null) {
-				ball = Component.Instantiate(template) as Ball;
+				ball = Component.Instantiate(template);
 				ball.transform.SetParent(transform.parent);
 				ball.flavour = flavour;
 				return true;
