@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 
 /// <summary>
-/// The static lists are never filled or read in the shown code.
+/// The static lists are never filled or read.
 /// </summary>
 public class GenderManager : MonoBehaviour {
 	public static List<GameObject> Heads;
